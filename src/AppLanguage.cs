@@ -1,0 +1,6 @@
+internal enum AppLanguage
+{
+    Polish,
+    English,
+    German
+}
