@@ -786,6 +786,11 @@ internal sealed class MainForm : Form
 
     private string TranslateKnownBatchLogLine(string original, string normalized)
     {
+        if (normalized.Contains("optymalizacja pamieci wirtualnej zostala zakonczona"))
+        {
+            return L("[OK] Optymalizacja pamięci wirtualnej została zakończona.", "[OK] Virtual memory optimization completed.", "[OK] Optimierung des virtuellen Speichers abgeschlossen.");
+        }
+
         if (normalized.Contains("optymalizacja pamieci wirtualnej"))
         {
             return L("Optymalizacja pamięci wirtualnej", "Virtual memory optimization", "Optimierung des virtuellen Speichers");
@@ -850,11 +855,6 @@ internal sealed class MainForm : Form
         if (normalized.Contains("wlaczanie kompresji pamieci"))
         {
             return L("[4/4] Włączanie kompresji pamięci...", "[4/4] Enabling memory compression...", "[4/4] Speicherkomprimierung wird aktiviert...");
-        }
-
-        if (normalized.Contains("optymalizacja pamieci wirtualnej zostala zakonczona"))
-        {
-            return L("[OK] Optymalizacja pamięci wirtualnej została zakończona.", "[OK] Virtual memory optimization completed.", "[OK] Optimierung des virtuellen Speichers abgeschlossen.");
         }
 
         if (normalized.Contains("windows dalej moze uzyc pagefile"))
@@ -982,6 +982,11 @@ internal sealed class MainForm : Form
             return L("Feeds / News / Widgets - wyłączone", "Feeds / News / Widgets - disabled", "Feeds / Nachrichten / Widgets - deaktiviert");
         }
 
+        if (normalized.Contains("deep clean zakonczona") || normalized.Contains("glebokie czyszczenie zakonczone"))
+        {
+            return L("Opcja 6 - Deep Clean zakończona poprawnie (Win11 25H2).", "Option 6 - Deep Clean completed successfully (Win11 25H2).", "Option 6 - Deep Clean erfolgreich abgeschlossen (Win11 25H2).");
+        }
+
         if (normalized.Contains("opcja 6") && (normalized.Contains("deep clean") || normalized.Contains("czyszczenie dysku")))
         {
             return L("OPCJA 6 - Deep Clean (SAFE) - Windows 11 25H2", "OPTION 6 - Deep Clean (SAFE) - Windows 11 25H2", "OPTION 6 - Deep Clean (SAFE) - Windows 11 25H2");
@@ -1025,11 +1030,6 @@ internal sealed class MainForm : Form
         if (normalized.Contains("uruchamianie storage sense"))
         {
             return L("Uruchamianie Storage Sense...", "Starting Storage Sense...", "Speicheroptimierung wird gestartet...");
-        }
-
-        if (normalized.Contains("deep clean zakonczona") || normalized.Contains("glebokie czyszczenie zakonczone"))
-        {
-            return L("Opcja 6 - Deep Clean zakończona poprawnie (Win11 25H2).", "Option 6 - Deep Clean completed successfully (Win11 25H2).", "Option 6 - Deep Clean erfolgreich abgeschlossen (Win11 25H2).");
         }
 
         if (normalized.Contains("opcja 8") && normalized.Contains("usuniecie aplikacji"))

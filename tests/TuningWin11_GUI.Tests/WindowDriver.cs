@@ -27,6 +27,8 @@ internal sealed class WindowDriver : IDisposable
 
     public MainForm Form { get; private set; }
 
+    public List<string> DialogTitles { get; } = new List<string>();
+
     public TextBox Log
     {
         get { return Find<TextBox>(Form); }
@@ -197,6 +199,7 @@ internal sealed class WindowDriver : IDisposable
         {
             if (open != Form && open.Visible)
             {
+                DialogTitles.Add(open.Text);
                 answers.Dequeue()(open);
                 return;
             }
