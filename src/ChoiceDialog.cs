@@ -46,9 +46,11 @@ internal static class ChoiceDialog
             buttons.Margin = new Padding(0, 12, 0, 0);
 
             Button okButton = new Button();
+            okButton.AutoSize = true;
             okButton.Text = okText;
             okButton.DialogResult = DialogResult.OK;
             Button cancelButton = new Button();
+            cancelButton.AutoSize = true;
             cancelButton.Text = cancelText;
             cancelButton.DialogResult = DialogResult.Cancel;
             buttons.Controls.Add(okButton);
