@@ -1077,6 +1077,11 @@ internal sealed class MainForm : Form
             return L("[Błąd] Instalacja DirectX nie powiodła się.", "[Error] DirectX installation failed.", "[Fehler] DirectX-Installation fehlgeschlagen.");
         }
 
+        if (normalized.Contains("visual c++ redistributable zakonczona"))
+        {
+            return L("Instalacja Visual C++ Redistributable zakończona.", "Visual C++ Redistributable installation completed.", "Installation von Visual C++ Redistributable abgeschlossen.");
+        }
+
         if (normalized.Contains("instalacja visual c++ redistributable"))
         {
             return L("Instalacja Visual C++ Redistributable", "Visual C++ Redistributable installation", "Installation von Visual C++ Redistributable");
@@ -1087,9 +1092,9 @@ internal sealed class MainForm : Form
             return L("Uruchamianie instalatora Visual C++ Redistributable...", "Starting Visual C++ Redistributable installer...", "Visual-C++-Redistributable-Installer wird gestartet...");
         }
 
-        if (normalized.Contains("visual c++ redistributable zakonczona"))
+        if (normalized.Contains("opcja 11") && normalized.Contains("zakonczone"))
         {
-            return L("Instalacja Visual C++ Redistributable zakończona.", "Visual C++ Redistributable installation completed.", "Installation von Visual C++ Redistributable abgeschlossen.");
+            return L("Opcja 11 - skanowanie bezpieczeństwa zakończone.", "Option 11 - security scan completed.", "Option 11 - Sicherheitsscan abgeschlossen.");
         }
 
         if (normalized.Contains("skanowanie systemu") || normalized.Contains("skanowanie bezpieczenstwa"))
@@ -1140,11 +1145,6 @@ internal sealed class MainForm : Form
         if (normalized.Contains("usuwanie pliku instalacyjnego eset"))
         {
             return L("Usuwanie pliku instalacyjnego ESET...", "Removing ESET installer file...", "ESET-Installationsdatei wird entfernt...");
-        }
-
-        if (normalized.Contains("opcja 11") && normalized.Contains("zakonczone"))
-        {
-            return L("Opcja 11 - skanowanie bezpieczeństwa zakończone.", "Option 11 - security scan completed.", "Option 11 - Sicherheitsscan abgeschlossen.");
         }
 
         if (normalized.Contains("uruchamianie zaawansowanej optymalizacji sieci"))
@@ -1302,7 +1302,6 @@ internal sealed class MainForm : Form
             { @"\bUWAGA\b", "WARNING" },
             { @"\bGotowe\b", "Done" },
             { @"\bTak\b", "Yes" },
-            { @"\bNie\b", "No" },
             { @"Nieprawidłowy wybór", "Invalid selection" },
             { @"Twój wybór", "Your choice" },
             { @"Wybierz opcję", "Choose an option" },
@@ -1331,7 +1330,6 @@ internal sealed class MainForm : Form
             { @"Opróżnianie kosza", "Emptying Recycle Bin" },
             { @"plików tymczasowych", "temporary files" },
             { @"pamięci podręcznej", "cache" },
-            { @"magazynu komponentów", "component store" },
             { @"internetu", "internet" },
             { @"cache ikon i miniatur", "icon and thumbnail cache" },
             { @"Windows Update", "Windows Update" },
@@ -1342,6 +1340,7 @@ internal sealed class MainForm : Form
             { @"wolumin jest używany przez inny proces", "the volume is used by another process" },
             { @"Czy chcesz zaplanować sprawdzenie tego woluminu", "Do you want to schedule this volume check" },
             { @"Analiza magazynu komponentów", "Component store analysis" },
+            { @"magazynu komponentów", "component store" },
             { @"Naprawa obrazu systemu", "System image repair" },
             { @"Gruntowne skanowanie i naprawa systemu", "Deep scan and system repair" },
             { @"Skanowanie systemu", "System scan" },
@@ -1356,8 +1355,8 @@ internal sealed class MainForm : Form
             { @"USUNIĘCIE APLIKACJI PREINSTALOWANYCH", "REMOVE PREINSTALLED APPS" },
             { @"USUWANIE APLIKACJI PREINSTALOWANYCH", "REMOVING PREINSTALLED APPS" },
             { @"Trwa usuwanie", "Removing" },
-            { @"Instalacja", "Installation" },
             { @"Trwa instalacja", "Installing" },
+            { @"Instalacja", "Installation" },
             { @"Uruchamianie instalatora", "Starting installer" },
             { @"Biblioteki DirectX Legacy są już obecne w systemie", "DirectX Legacy libraries are already present on the system" },
             { @"Upewnij się, że instalator DirectX znajduje się w lokalizacji", "Make sure the DirectX installer is located at" },
@@ -1420,6 +1419,7 @@ internal sealed class MainForm : Form
             { @"Czy usunąć wszystkie pliki z folderu Pobrane", "Delete all files from the Downloads folder" },
             { @"Pobrane", "Downloads" },
             { @"Pomijam", "Skipping" },
+            { @"\bNie\b", "No" },
             { @"Odwiedź", "Visit" }
         };
     }
@@ -1435,7 +1435,6 @@ internal sealed class MainForm : Form
             { @"\bUWAGA\b", "WARNUNG" },
             { @"\bGotowe\b", "Fertig" },
             { @"\bTak\b", "Ja" },
-            { @"\bNie\b", "Nein" },
             { @"Nieprawidłowy wybór", "Ungultige Auswahl" },
             { @"Twój wybór", "Ihre Auswahl" },
             { @"Wybierz opcję", "Option auswahlen" },
@@ -1464,7 +1463,6 @@ internal sealed class MainForm : Form
             { @"Opróżnianie kosza", "Papierkorb leeren" },
             { @"plików tymczasowych", "temporare Dateien" },
             { @"pamięci podręcznej", "Cache" },
-            { @"magazynu komponentów", "Komponentenspeicher" },
             { @"internetu", "Internet" },
             { @"cache ikon i miniatur", "Symbol- und Miniaturcache" },
             { @"Sprawdzanie typu dysku systemowego", "Systemlaufwerkstyp wird gepruft" },
@@ -1473,6 +1471,7 @@ internal sealed class MainForm : Form
             { @"wolumin jest używany przez inny proces", "das Volume wird von einem anderen Prozess verwendet" },
             { @"Czy chcesz zaplanować sprawdzenie tego woluminu", "Mochten Sie die Uberprufung dieses Volumes planen" },
             { @"Analiza magazynu komponentów", "Analyse des Komponentenspeichers" },
+            { @"magazynu komponentów", "Komponentenspeicher" },
             { @"Naprawa obrazu systemu", "Systemabbildreparatur" },
             { @"Gruntowne skanowanie i naprawa systemu", "Tiefer Scan und Systemreparatur" },
             { @"Skanowanie systemu", "Systemscan" },
@@ -1487,8 +1486,8 @@ internal sealed class MainForm : Form
             { @"USUNIĘCIE APLIKACJI PREINSTALOWANYCH", "VORINSTALLIERTE APPS ENTFERNEN" },
             { @"USUWANIE APLIKACJI PREINSTALOWANYCH", "VORINSTALLIERTE APPS WERDEN ENTFERNT" },
             { @"Trwa usuwanie", "Entfernen lauft" },
-            { @"Instalacja", "Installation" },
             { @"Trwa instalacja", "Installation lauft" },
+            { @"Instalacja", "Installation" },
             { @"Uruchamianie instalatora", "Installer wird gestartet" },
             { @"Biblioteki DirectX Legacy są już obecne w systemie", "DirectX-Legacy-Bibliotheken sind bereits im System vorhanden" },
             { @"Upewnij się, że instalator DirectX znajduje się w lokalizacji", "Stellen Sie sicher, dass sich der DirectX-Installer hier befindet" },
@@ -1551,6 +1550,7 @@ internal sealed class MainForm : Form
             { @"Czy usunąć wszystkie pliki z folderu Pobrane", "Alle Dateien aus dem Downloads-Ordner loschen" },
             { @"Pobrane", "Downloads" },
             { @"Pomijam", "Uberspringe" },
+            { @"\bNie\b", "Nein" },
             { @"Odwiedź", "Besuchen Sie" }
         };
     }

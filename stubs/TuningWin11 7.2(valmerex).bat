@@ -74,6 +74,7 @@ case "$action" in
     5)
         echo "Sprawdzanie typu dysku systemowego..."
         echo "Typ systemu plikow: NTFS"
+        echo "Nie można zablokować bieżącego dysku."
         echo "CHKDSK: wolumin jest używany przez inny proces."
         echo "Czy chcesz zaplanować sprawdzenie tego woluminu? (T/N) Tak"
         echo "Zalecany restart systemu."
@@ -120,7 +121,7 @@ case "$action" in
     10)
         echo "Instalacja Visual C++ Redistributable"
         echo "Uruchamianie instalatora Visual C++ Redistributable..."
-        echo "Instalacja pakietow Visual C++ Redistributable zakonczona."
+        echo "Instalacja Visual C++ Redistributable zakonczona."
         ;;
     11)
         echo "Skanowanie systemu (Defender + ESET)"
@@ -136,7 +137,7 @@ case "$action" in
         echo "Pobieranie ESET Online Scanner..."
         echo "Uruchamianie ESET Online Scanner..."
         echo "Usuwanie pliku instalacyjnego ESET..."
-        echo "Opcja 11 - skanowanie zakonczone."
+        echo "Opcja 11 - skanowanie bezpieczenstwa zakonczone."
         ;;
     12)
         echo "Uruchamianie zaawansowanej optymalizacji sieci..."

@@ -137,6 +137,15 @@ public sealed class ScriptRunTests
             Assert.Equal("[OK] Services were configured.", Translate(driver.Form, "\u001b[32m[OK] Uslugi zostaly skonfigurowane.\u001b[0m"));
             Assert.Equal("Cleaning temporary files...", Translate(driver.Form, "Czyszczenie plikÃ³w tymczasowych..."));
             Assert.Equal("[===== 45.0% =====]", Translate(driver.Form, "[===== 45.0% =====]"));
+            Assert.Equal("Visual C++ Redistributable installation completed.", Translate(driver.Form, "Instalacja Visual C++ Redistributable zakonczona."));
+            Assert.Equal("Option 11 - security scan completed.", Translate(driver.Form, "Opcja 11 - skanowanie bezpieczenstwa zakonczone."));
+            Assert.Equal("Cannot lock the current drive.", Translate(driver.Form, "Nie można zablokować bieżącego dysku."));
+            Assert.Equal("Installing.", Translate(driver.Form, "Trwa instalacja."));
+            Assert.Equal("Component store analysis.", Translate(driver.Form, "Analiza magazynu komponentów."));
+
+            driver.ChooseLanguage(AppLanguage.German);
+            Assert.Equal("Das aktuelle Laufwerk kann nicht gesperrt werden.", Translate(driver.Form, "Nie można zablokować bieżącego dysku."));
+            Assert.Equal("Installation lauft.", Translate(driver.Form, "Trwa instalacja."));
         }
     }
 
