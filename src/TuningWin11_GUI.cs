@@ -1558,8 +1558,9 @@ internal sealed class MainForm : Form
     private string NormalizePolishLogText(string text)
     {
         string result = text;
-        result = result.Replace("pamieci", "pamięci");
         result = result.Replace("pamiecia", "pamięcią");
+        result = result.Replace("pamieci", "pamięci");
+        result = result.Replace("Pamieci", "Pamięci");
         result = result.Replace("Pamiec", "Pamięć");
         result = result.Replace("pamiec", "pamięć");
         result = result.Replace("jadra", "jądra");
@@ -1573,7 +1574,6 @@ internal sealed class MainForm : Form
         result = result.Replace("pomagaja", "pomagają");
         result = result.Replace("dluzej", "dłużej");
         result = result.Replace("utrzymac", "utrzymać");
-        result = result.Replace("Pamieci", "Pamięci");
         result = result.Replace("zbednych", "zbędnych");
         result = result.Replace("uslug", "usług");
         result = result.Replace("Uslugi", "Usługi");
@@ -1865,6 +1865,12 @@ internal sealed class MainForm : Form
             process.StartInfo = startInfo;
             bool started = process.Start();
             if (!started)
+            {
+                throw new InvalidOperationException(UiText.T(currentLanguage, "restart_failed"));
+            }
+
+            process.WaitForExit();
+            if (process.ExitCode != 0)
             {
                 throw new InvalidOperationException(UiText.T(currentLanguage, "restart_failed"));
             }

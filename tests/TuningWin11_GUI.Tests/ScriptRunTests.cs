@@ -99,6 +99,15 @@ public sealed class ScriptRunTests
                 Assert.False(File.Exists(record));
                 Assert.Equal(string.Empty, driver.Log.Text);
 
+                Environment.SetEnvironmentVariable("TUNINGWIN11_SHUTDOWN_RECORD", Path.GetTempPath());
+                driver.Answer(DialogResult.Yes);
+                driver.Answer(DialogResult.OK);
+                driver.Click("restart_button");
+                driver.WaitForAnswers();
+                Assert.Contains("[ERROR] Nie udało się uruchomić shutdown.exe.", driver.Log.Text);
+                Assert.Contains("Wystąpił błąd.", driver.Texts<Label>());
+
+                Environment.SetEnvironmentVariable("TUNINGWIN11_SHUTDOWN_RECORD", record);
                 driver.Answer(DialogResult.Yes);
                 driver.Click("restart_button");
                 driver.WaitUntil(delegate { return File.Exists(record); });
@@ -146,6 +155,9 @@ public sealed class ScriptRunTests
             driver.ChooseLanguage(AppLanguage.German);
             Assert.Equal("Das aktuelle Laufwerk kann nicht gesperrt werden.", Translate(driver.Form, "Nie można zablokować bieżącego dysku."));
             Assert.Equal("Installation lauft.", Translate(driver.Form, "Trwa instalacja."));
+
+            driver.ChooseLanguage(AppLanguage.Polish);
+            Assert.Equal("Zarządzanie pamięcią: Pamięci podręcznej", Translate(driver.Form, "Zarządzanie pamiecia: Pamieci podrecznej"));
         }
     }
 
