@@ -572,11 +572,10 @@ internal sealed class MainForm : Form
 
         AppendLog("=== " + UiText.T(currentLanguage, "restart_log_start") + " ===");
         SetRunningState(true, UiText.T(currentLanguage, "restart_status"));
-        Action restartAction = new Action(PerformWindowsRestart);
 
         try
         {
-            await Task.Run(restartAction);
+            await Task.Run(PerformWindowsRestart);
         }
         catch (Exception ex)
         {
@@ -658,11 +657,7 @@ internal sealed class MainForm : Form
             startInfo.EnvironmentVariables[entry.Key] = entry.Value;
         }
 
-        Action waitForProcess = null;
-        ProcessHost host = new ProcessHost();
-        host.process = new Process();
-
-        try
+        using (Process process = new Process())
         {
             TaskCompletionSource<bool> outputClosed = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
             TaskCompletionSource<bool> errorClosed = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
@@ -695,37 +690,28 @@ internal sealed class MainForm : Form
                 }
             };
 
-            host.process.StartInfo = startInfo;
-            host.process.EnableRaisingEvents = true;
-            host.process.OutputDataReceived += outputHandler;
-            host.process.ErrorDataReceived += errorHandler;
+            process.StartInfo = startInfo;
+            process.EnableRaisingEvents = true;
+            process.OutputDataReceived += outputHandler;
+            process.ErrorDataReceived += errorHandler;
 
-            if (!host.process.Start())
+            if (!process.Start())
             {
                 throw new InvalidOperationException(UiText.T(currentLanguage, "process_start_failed"));
             }
 
-            host.process.BeginOutputReadLine();
-            host.process.BeginErrorReadLine();
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
 
-            waitForProcess = new Action(host.WaitForProcessExit);
-
-            await Task.Run(waitForProcess);
+            await Task.Run(process.WaitForExit);
             await Task.WhenAll(outputClosed.Task, errorClosed.Task);
 
-            host.process.OutputDataReceived -= outputHandler;
-            host.process.ErrorDataReceived -= errorHandler;
+            process.OutputDataReceived -= outputHandler;
+            process.ErrorDataReceived -= errorHandler;
 
-            if (host.process.ExitCode != 0 && host.process.ExitCode != 3010)
+            if (process.ExitCode != 0 && process.ExitCode != 3010)
             {
-                AppendLog("[EXIT] " + host.process.ExitCode.ToString());
-            }
-        }
-        finally
-        {
-            if (host.process != null)
-            {
-                host.process.Dispose();
+                AppendLog("[EXIT] " + process.ExitCode.ToString());
             }
         }
     }
@@ -1863,8 +1849,7 @@ internal sealed class MainForm : Form
         using (Process process = new Process())
         {
             process.StartInfo = startInfo;
-            bool started = process.Start();
-            if (!started)
+            if (!process.Start())
             {
                 throw new InvalidOperationException(UiText.T(currentLanguage, "restart_failed"));
             }
@@ -1874,16 +1859,6 @@ internal sealed class MainForm : Form
             {
                 throw new InvalidOperationException(UiText.T(currentLanguage, "restart_failed"));
             }
-        }
-    }
-
-    private sealed class ProcessHost
-    {
-        public Process process;
-
-        public void WaitForProcessExit()
-        {
-            process.WaitForExit();
         }
     }
 }
