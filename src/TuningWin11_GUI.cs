@@ -1554,7 +1554,6 @@ internal sealed class MainForm : Form
         result = result.Replace("recznej", "ręcznej");
         result = result.Replace("Wlaczanie", "Włączanie");
         result = result.Replace("wlaczanie", "włączanie");
-        result = result.Replace("Wymagany", "Wymagany");
         result = result.Replace("uzyc", "użyć");
         result = result.Replace("malego", "małego");
         result = result.Replace("pomagaja", "pomagają");
@@ -1575,20 +1574,17 @@ internal sealed class MainForm : Form
         result = result.Replace("Blad", "Błąd");
         result = result.Replace("BLAD", "BŁĄD");
         result = result.Replace("Nie udalo sie", "Nie udało się");
-        result = result.Replace("Nie znaleziono", "Nie znaleziono");
         result = result.Replace("Upewnij sie", "Upewnij się");
         result = result.Replace("sa juz", "są już");
         result = result.Replace("prosze", "proszę");
         result = result.Replace("wybor", "wybór");
         result = result.Replace("Nieprawidlowy", "Nieprawidłowy");
         result = result.Replace("Pelne", "Pełne");
-        result = result.Replace("Szybkie", "Szybkie");
         result = result.Replace("Oszczedzanie", "Oszczędzanie");
         result = result.Replace("Zrownowazony", "Zrównoważony");
         result = result.Replace("dzialanie", "działanie");
         result = result.Replace("dzialania", "działania");
         result = result.Replace("Przywracanie ustawien", "Przywracanie ustawień");
-        result = result.Replace("Zalecany restart", "Zalecany restart");
         return result;
     }
 
